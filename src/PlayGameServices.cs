@@ -27,14 +27,14 @@ public class PlayGameServices : MonoBehaviour {
 	}
 	public void OpenLeaderboard() {
 		if (Social.localUser.authenticated) {
-			PlayGamesPlatform.Instance.ShowLeaderboardUI ("YOUR_LEADERBOARD_ID");
+			PlayGamesPlatform.Instance.ShowLeaderboardUI (CONSTANTSCLASS.leaderboard_highscore);
 		} else {
 			// When not signed in, the leaderboard opens only after a successful sign-in. On
 			// failure nothing is shown.
 			Social.localUser.Authenticate((bool success) => {
 				if (success)
 				{
-					PlayGamesPlatform.Instance.ShowLeaderboardUI ("YOUR_LEADERBOARD_ID");
+					PlayGamesPlatform.Instance.ShowLeaderboardUI (CONSTANTSCLASS.leaderboard_highscore);
 				}});
 		}
 	}
