@@ -22,6 +22,7 @@ public class Commands {
             ["EnableArmor"] = pa.EnableArmor, ["EnableMute"] = pa.EnableMute,
             ["OpenLeaderboard"] = scene.playGameServices.OpenLeaderboard,
         };
+        Run("wait 0.5"); // the scene loads before the player can type
     }
 
     public string Run(string line) {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
@@ -19,6 +20,7 @@ public class GameScene {
     public Camera camera;
 
     public static GameScene Build() {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Engine.Reset();
         var s = new GameScene();
         Color standard = new Color(0.15f, 0.15f, 0.2f);

@@ -1,0 +1,19 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game as the host does: a seeded scene on PlayerPrefs of the tests' own.
+static class Play {
+    static readonly string prefsPath = Path.Combine(Path.GetTempPath(), "stealth-tests.prefs");
+
+    public static Commands Start(out GameScene scene, int seed = 1, bool keepPrefs = false) {
+        Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefsPath);
+        if (!keepPrefs) File.Delete(prefsPath);
+        UnityEngine.Random.InitState(seed);
+        scene = GameScene.Build();
+        return new Commands(scene);
+    }
+}
