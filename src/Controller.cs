@@ -46,10 +46,10 @@ public class Controller : MonoBehaviour {
     public void Reset() {
         if(PlayerPrefs.GetInt("save") == 0) {
             transform.position = Vector3.zero;
+            health = 1;
         }
         
         
-        health = 1;
         playerAbilities.Reset();
         StopCoroutine("Walking");
         StartCoroutine("Walking");

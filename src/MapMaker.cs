@@ -175,8 +175,8 @@ public class MapMaker : MonoBehaviour {
 		endPos = CoordToPos (endCoord) + Vector3.up + Vector3.forward * tileSize;
 
 		// Compares squared distance, so this fires within 2 units of the exit. The Generating
-		// check stops it firing again mid-transition.
-		if ((player.position - endPos).sqrMagnitude < Mathf.Pow (2f, 2f) && !Generating) {
+		// check stops it firing again mid-transition, and began stops it before the first level.
+		if ((player.position - endPos).sqrMagnitude < Mathf.Pow (2f, 2f) && !Generating && began) {
 			StartGenerating (false);
 			main.AddScore ();
 		}
