@@ -276,7 +276,7 @@ public class Unit : MonoBehaviour {
 		{
 			arrowIndex = targetIndex;
 			shrinking = false;
-			Vector3 arrowCurrentWaypoint = path[targetIndex];
+			Vector3 arrowCurrentWaypoint = targetIndex < path.Length ? path[targetIndex] : nextPath[0];
 			arrow.GetComponent<TrailRenderer>().time = -1;
 			arrow.position = transform.position;
 			// A time of -1 hides the trail left by the jump. It is restored 0.1 s later.
