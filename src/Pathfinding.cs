@@ -112,7 +112,8 @@ public class PathFinding : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Walks the parent links back from the end. The start node itself is never added.
+	/// Walks the parent links back from the end to the start, so that SimplifyPath sees the first
+	/// step too. The start node itself never becomes a waypoint.
 	/// </summary>
 	Vector3[] RetracePath(Node startNode, Node endNode) {
 		List<Node> path = new List<Node> ();
@@ -122,6 +123,7 @@ public class PathFinding : MonoBehaviour {
 			path.Add (currentNode);
 			currentNode = currentNode.parent;
 		}
+		path.Add (startNode);
 
 		Vector3[] waypoints = SimplifyPath (path);
 		Array.Reverse (waypoints);
@@ -141,7 +143,7 @@ public class PathFinding : MonoBehaviour {
 			Vector2 directionNew = new Vector2 (path [i-1].gridX - path [i].gridX, path [i-1].gridY - path [i].gridY);
 
 			if (directionNew != directionOld) {
-				waypoints.Add (path [i].worldPosition);
+				waypoints.Add (path [i-1].worldPosition);
 			}
 			directionOld = directionNew;
 		}
