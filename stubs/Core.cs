@@ -260,6 +260,11 @@ namespace UnityEngine {
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         public static void Reset() {
+            // The old scene unloads: its objects count as destroyed, so cached references re-find.
+            foreach (GameObject go in objects) {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects.Clear();
             coroutines.Clear();
             invokes.Clear();
