@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -20,14 +19,6 @@ public class Jobs13To18Tests {
         c.Run("stick 0 0");
         c.Run("pause");
         return c;
-    }
-
-    static string Output(Action a) {
-        TextWriter old = Console.Out;
-        var w = new StringWriter();
-        Console.SetOut(w);
-        try { a(); } finally { Console.SetOut(old); }
-        return w.ToString();
     }
 
     [Fact]
@@ -165,7 +156,7 @@ public class Jobs13To18Tests {
         Play.Start(out GameScene _);
         GameScene fresh = GameScene.Build(); // loaded, not yet started: not signed in
         Assert.False(Social.localUser.authenticated);
-        string shown = Output(fresh.playGameServices.OpenLeaderboard);
+        string shown = Play.Output(fresh.playGameServices.OpenLeaderboard);
         Assert.True(Social.localUser.authenticated);
         Assert.Contains("Leaderboard LEADERBOARD_HIGHSCORE_ID: no score", shown);
 
@@ -175,7 +166,7 @@ public class Jobs13To18Tests {
         s.controller.Damage(s.player.transform.position, Vector3.forward);
         c.Run("wait 1");
         Assert.Equal(3, s.main.highscore);
-        Assert.Contains("Leaderboard LEADERBOARD_HIGHSCORE_ID: best 3", Output(() => c.Run("click OpenLeaderboard")));
+        Assert.Contains("Leaderboard LEADERBOARD_HIGHSCORE_ID: best 3", Play.Output(() => c.Run("click OpenLeaderboard")));
     }
 
     [Fact]

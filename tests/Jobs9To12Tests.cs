@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,15 +16,6 @@ public class Jobs9To12Tests {
     static void Place(GameScene scene, float x, float z) => scene.player.transform.position = new Vector3(x, 1, z);
 
     static Unit[] Guards(GameScene scene) => scene.spawner.transform.Cast<Transform>().Select(t => t.GetComponent<Unit>()).ToArray();
-
-    // Runs commands with the game's standard output caught.
-    static string Output(Action run) {
-        TextWriter old = Console.Out;
-        var caught = new StringWriter();
-        Console.SetOut(caught);
-        try { run(); } finally { Console.SetOut(old); }
-        return caught.ToString();
-    }
 
     [Fact]
     public void StoneIsPickedUpThrownAndItsNoiseDrawsTheGuards() {
@@ -117,7 +106,7 @@ public class Jobs9To12Tests {
         Commands commands = Level1(out GameScene scene);
         MapGenerator2 first = scene.mapMaker.currentMap;
         Place(scene, 21, 23);
-        string said = Output(() => commands.Run("wait 0.05"));
+        string said = Play.Output(() => commands.Run("wait 0.05"));
         Assert.Equal("1", scene.main.inGameScoreBoard.text);
         Assert.Equal("1", scene.main.inMenuScoreBoard.text);
         Assert.Contains("achievement ACHIEVEMENT_KILLS_ID: 100", said);
@@ -153,7 +142,7 @@ public class Jobs9To12Tests {
         Assert.False(scene.player.activeSelf);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<ParticleSystem>());
 
-        string said = Output(() => {
+        string said = Play.Output(() => {
             commands.Run("wait 0.6");
             commands.Run("click OpenLeaderboard");
         });
@@ -189,7 +178,7 @@ public class Jobs9To12Tests {
         scene.main.score = 3;
         scene.main.chanceForAds = 1;
         scene.controller.Damage(Vector3.zero, Vector3.forward);
-        string said = Output(() => {
+        string said = Play.Output(() => {
             commands.Run("wait 0.6");
             commands.Run("click OpenLeaderboard");
         });

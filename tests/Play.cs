@@ -16,4 +16,13 @@ static class Play {
         scene = GameScene.Build();
         return new Commands(scene);
     }
+
+    // Runs commands with the game's standard output caught.
+    public static string Output(Action run) {
+        TextWriter old = Console.Out;
+        var caught = new StringWriter();
+        Console.SetOut(caught);
+        try { run(); } finally { Console.SetOut(old); }
+        return caught.ToString();
+    }
 }
