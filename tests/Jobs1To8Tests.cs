@@ -14,8 +14,6 @@ public class Jobs1To8Tests {
         return Play.Start(out scene, seed, keepPrefs: true);
     }
 
-    static Unit[] Guards(GameScene scene) => scene.spawner.transform.Cast<Transform>().Select(t => t.GetComponent<Unit>()).ToArray();
-
     static bool OnScreen(Vector3 p) {
         Vector3 s = Camera.main.WorldToScreenPoint(p);
         return s.x >= 0 && s.x <= Screen.width && s.y >= 0 && s.y <= Screen.height;
@@ -198,7 +196,7 @@ public class Jobs1To8Tests {
     [Fact]
     public void GuardsPatrolRoutesOfOpenTilesAroundTheWallsAndWaitAtEachEnd() {
         Commands commands = Play.Start(out GameScene scene, seed: 4);
-        Unit[] guards = Guards(scene);
+        Unit[] guards = Play.Guards(scene);
         foreach (Unit u in guards) {
             Assert.InRange(u.targetLocations.Length, 3, 4);
             foreach (Vector3 p in u.targetLocations) Assert.True(scene.grid.NodeFromWorldPoint(p).walkable);
@@ -223,7 +221,7 @@ public class Jobs1To8Tests {
         Commands commands = Play.Start(out GameScene scene);
         commands.Run("click Play");
         commands.Run("wait 4");
-        Unit[] guards = Guards(scene);
+        Unit[] guards = Play.Guards(scene);
         Transform seer = guards[0].transform;
         scene.controller.health = 3;
         scene.player.transform.position = seer.position + seer.forward * 4;
@@ -261,9 +259,9 @@ public class Jobs1To8Tests {
         commands.Run("wait 0.5");
         Vector3 player = scene.player.transform.position;
         float range = scene.playerAbilities.hearRange;
-        Unit[] heard = Guards(scene).Where(u => (u.transform.position - player).magnitude < range).ToArray();
+        Unit[] heard = Play.Guards(scene).Where(u => (u.transform.position - player).magnitude < range).ToArray();
         Assert.NotEmpty(heard);
-        Assert.Contains(Guards(scene), u => !heard.Contains(u) && u.speed == 2);
+        Assert.Contains(Play.Guards(scene), u => !heard.Contains(u) && u.speed == 2);
         commands.Run("stick 0 0");
         commands.Run("wait 1");
         Assert.False(scene.main.playerSeen);

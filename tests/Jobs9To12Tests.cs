@@ -15,8 +15,6 @@ public class Jobs9To12Tests {
 
     static void Place(GameScene scene, float x, float z) => scene.player.transform.position = new Vector3(x, 1, z);
 
-    static Unit[] Guards(GameScene scene) => scene.spawner.transform.Cast<Transform>().Select(t => t.GetComponent<Unit>()).ToArray();
-
     [Fact]
     public void StoneIsPickedUpThrownAndItsNoiseDrawsTheGuards() {
         Commands commands = Level1(out GameScene scene);
@@ -44,7 +42,7 @@ public class Jobs9To12Tests {
 
         // Just before it lands, one guard stands 2 from the wall and one 7.
         while (thrown.transform.position.x < 18.5f) commands.Run("wait 0.02");
-        Unit near = Guards(scene)[0], far = Guards(scene)[1];
+        Unit near = Play.Guards(scene)[0], far = Play.Guards(scene)[1];
         near.transform.position = new Vector3(19, 1, 8);
         far.transform.position = new Vector3(13, 1, 6);
         commands.Run("wait 0.2");
@@ -72,10 +70,10 @@ public class Jobs9To12Tests {
         // Seed 1 rolls the special pick, which holds the game until one is chosen.
         Assert.Equal(new[] { false, true, false, false }, pa.specials.Select(s => s.enabled));
         Assert.True(scene.canvasMainMenu.specialPick.activeSelf);
-        Vector3[] held = Guards(scene).Select(u => u.transform.position).ToArray();
+        Vector3[] held = Play.Guards(scene).Select(u => u.transform.position).ToArray();
         commands.Run("wait 1");
         Assert.False(scene.main.isPlaying);
-        Assert.Equal(held, Guards(scene).Select(u => u.transform.position));
+        Assert.Equal(held, Play.Guards(scene).Select(u => u.transform.position));
 
         commands.Run("click EnableFutureSight");
         commands.Run("wait 0.017");
@@ -85,7 +83,7 @@ public class Jobs9To12Tests {
 
         // Every arrowLength (3 s) each arrow starts again from its guard and runs ahead of it,
         // also while the guard waits at the end of a leg.
-        Unit[] guards = Guards(scene);
+        Unit[] guards = Play.Guards(scene);
         foreach (int cycle in Enumerable.Range(0, 4)) {
             float[] nearest = guards.Select(u => float.MaxValue).ToArray();
             for (int frame = 0; frame < 8; frame++) {
@@ -123,10 +121,10 @@ public class Jobs9To12Tests {
         Assert.Equal(next.mapSize, new Vector2(grid.grid.GetLength(0), grid.grid.GetLength(1)));
         Assert.Equal(21 - (next.mapSize.x - 1) * 3, grid.grid[0, 0].worldPosition.x);
         Assert.Equal(new Vector3(21, 1, -3), scene.player.transform.position);
-        Assert.All(Guards(scene), u => Assert.True(u.targetLocations.All(p => grid.NodeFromWorldPoint(p).walkable && p.x <= 21)));
-        Vector3[] spawned = Guards(scene).Select(u => u.transform.position).ToArray();
+        Assert.All(Play.Guards(scene), u => Assert.True(u.targetLocations.All(p => grid.NodeFromWorldPoint(p).walkable && p.x <= 21)));
+        Vector3[] spawned = Play.Guards(scene).Select(u => u.transform.position).ToArray();
         commands.Run("wait 3");
-        Assert.NotEqual(spawned, Guards(scene).Select(u => u.transform.position));
+        Assert.NotEqual(spawned, Play.Guards(scene).Select(u => u.transform.position));
         Assert.Equal(1, scene.main.score);
     }
 

@@ -83,7 +83,7 @@ public class PathAndSightTests {
     // One guard, held still and facing +z far from the level; the player placed around it.
     static (Enemy guard, Main main) LoneGuard(out GameScene scene) {
         Play.Start(out scene);
-        Enemy[] guards = scene.spawner.transform.Cast<Transform>().Select(t => t.GetComponent<Enemy>()).ToArray();
+        Enemy[] guards = Play.Guards(scene).Select(u => u.GetComponent<Enemy>()).ToArray();
         foreach (Enemy other in guards.Skip(1)) other.gameObject.SetActive(false);
         Enemy guard = guards[0];
         guard.enabled = false;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +17,8 @@ static class Play {
         scene = GameScene.Build();
         return new Commands(scene);
     }
+
+    public static Unit[] Guards(GameScene scene) => scene.spawner.transform.Cast<Transform>().Select(t => t.GetComponent<Unit>()).ToArray();
 
     // Runs commands with the game's standard output caught.
     public static string Output(Action run) {
