@@ -248,6 +248,7 @@ public class CanvasMainMenu : MonoBehaviour {
         buttonAuto.GetComponent<Image>().sprite = pressedButton;
         playerAbilities.dualState = 2;
         PlayerPrefs.SetInt("DualState", 2);
+        secondJoyStick.SetActive(true);
     }
 
     //When the game get's paused.

@@ -233,10 +233,12 @@ public class Main : MonoBehaviour {
     }
 
     public IEnumerator ShowAd() {
-        while (!Advertisement.IsReady()) {
+        // Waits at most 3 s for an ad, so the menu comes back without one.
+        float giveUpTime = Time.time + 3f;
+        while (!Advertisement.IsReady() && Time.time < giveUpTime) {
             yield return null;
         }
-        Advertisement.Show();
+        if (Advertisement.IsReady()) Advertisement.Show();
         yield return new WaitForSeconds(0.3f);
         canvasMainMenu.Died();
     }

@@ -88,7 +88,7 @@ public class MapGenerator2 : MonoBehaviour {
 
         Coord specialRoomDoor = new Coord((int)mapSize.x + 3, (int)mapSize.y + 3);
 
-        if (prng.Next(0, (int)(1 / chanceForSecretRoom)) == 0) {
+        if (chanceForSecretRoom > 0 && prng.Next(0, (int)(1 / chanceForSecretRoom)) == 0) {
             specialRoomDoor = SpecialRoomSpawn(obstacleMap);
             CreateSpecialRoom(specialRoomDoor, currentColors.obstacleColor);
         }
@@ -297,7 +297,7 @@ public class MapGenerator2 : MonoBehaviour {
             newPos = CoordToPos(GetRandomCoord(shuffledOpenTileCoords)) - Vector3.forward * offset.z;
             if (prevPos == Vector3.zero) {
                 if (!Physics.CheckSphere(newPos, enemyRange, 1 << 9) && !Physics.CheckSphere(newPos, enemyRange, 1 << 11)) {
-                    if ((newPos - CoordToPos(startPos)).sqrMagnitude > Mathf.Pow(enemyRange, 2)) {
+                    if ((newPos - (CoordToPos(startPos) - Vector3.forward * offset.z)).sqrMagnitude > Mathf.Pow(enemyRange, 2)) {
                         break;
                     }
                 }

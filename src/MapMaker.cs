@@ -139,7 +139,7 @@ public class MapMaker : MonoBehaviour {
 		xOffset *= -1;
 		newRound = begin;
 		// The new level starts two tiles past the exit of the one just finished.
-		vector3Offset = endPos + Vector3.forward * tileSize * 2;
+		vector3Offset = endPos - Vector3.up + Vector3.forward * tileSize * 2;
 		// This target builds up over levels. Update slides the holder toward it and then snaps it
 		// there.
 		holderOffset -= endPos.z + tileSize * 2;
@@ -285,9 +285,9 @@ public class MapMaker : MonoBehaviour {
 
 		}
 		if (xOffset == 1) {
-			ground.position = new Vector3 (main.grid.gridWorldSize.x / 2 - 1.5f, 0, main.grid.gridWorldSize.y / 2 - 5) + Vector3.right * vector3Offset.x;
+			ground.position = new Vector3 (currentMap.mapSize.x * tileSize / 2 - 1.5f, 0, currentMap.mapSize.y * tileSize / 2 - 5) + Vector3.right * vector3Offset.x;
 		} else {
-			ground.position = new Vector3 (main.grid.gridWorldSize.x / 2 - 1.5f, 0, main.grid.gridWorldSize.y / 2 - 5) + Vector3.right * (vector3Offset.x - currentMap.mapSize.x * tileSize + tileSize);
+			ground.position = new Vector3 (currentMap.mapSize.x * tileSize / 2 - 1.5f, 0, currentMap.mapSize.y * tileSize / 2 - 5) + Vector3.right * (vector3Offset.x - currentMap.mapSize.x * tileSize + tileSize);
 		}
 
 		// Only the first level sets spawn areas and the player here. Later levels get them in

@@ -31,7 +31,7 @@ public class PathFinding : MonoBehaviour {
 
 		//if startnode is not walkable, check around this node
 		if (!startNode.walkable) {
-			for (int x = -1; x <= 1; x++) {
+			for (int x = -1; x <= 1 && !startNode.walkable; x++) {
 				for (int y = -1; y <= 1; y++) {
 					
 					int checkX = x + startNode.gridX;
@@ -46,7 +46,7 @@ public class PathFinding : MonoBehaviour {
 
 		//if targetnode is not walkable, check around this node
 		if (!targetNode.walkable) {
-			for (int x = -1; x <= 1; x++) {
+			for (int x = -1; x <= 1 && !targetNode.walkable; x++) {
 				for (int y = -1; y <= 1; y++) {
 
 					int checkX = x + targetNode.gridX;

@@ -145,7 +145,7 @@ public class PlayerAbilities : MonoBehaviour {
 				StartCoroutine(Aim (-1, false));
 			}
 			for (int i = 0; i < Input.touchCount; i++) {
-				if (((Input.touches[i].position / Screen.width * 1280) - stoneImage.anchoredPosition).magnitude < 50	 && !aiming && Input.touches[i].phase == TouchPhase.Began && !aiming) {
+				if ((new Vector2(Input.touches[i].position.x / Screen.width * 1280f, Input.touches[i].position.y / Screen.height * 720f) - stoneImage.anchoredPosition).magnitude < 50	 && !aiming && Input.touches[i].phase == TouchPhase.Began && !aiming) {
 				// Set before the coroutine starts, so a second touch in the same frame cannot
 				// start another Aim.
 				aiming = true;
@@ -197,7 +197,7 @@ public class PlayerAbilities : MonoBehaviour {
 			if (cancelAiming) break;
 			if (!withTouch) {
 				Ray camRay = Camera.main.ScreenPointToRay(Input.mousePosition);
-				stoneImage.anchoredPosition = Input.mousePosition / Screen.width * 1280f;
+				stoneImage.anchoredPosition = new Vector2(Input.mousePosition.x / Screen.width * 1280f, Input.mousePosition.y / Screen.height * 720f);
 				RaycastHit camHit;
 				if (Physics.Raycast(camRay, out camHit)) {
 				throwDir = (camHit.point - transform.position).normalized;
@@ -205,7 +205,7 @@ public class PlayerAbilities : MonoBehaviour {
 				throwDir = new Vector3(throwDir.x, 0, throwDir.z);
 				}
 			}
-			if (withTouch) {
+			if (withTouch && touchIndex < Input.touchCount) {
 				Ray camRay = Camera.main.ScreenPointToRay(Input.touches[touchIndex].position);
 				stoneImage.position = Input.touches[touchIndex].position;
 				RaycastHit camHit;

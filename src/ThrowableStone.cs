@@ -61,9 +61,10 @@ public class ThrowableStone : MonoBehaviour {
 			GetComponent<Renderer>().enabled = false;
 			speed = 0;
 			for (int i = 0; i < enemys.Length; i++) {
-				// Every enemy reacts here, with no hearRange check.
-				if ((enemys[i].transform.position - transform.position).magnitude > 4) enemys[i].GetComponent<Enemy>().RunToPoint(transform.position);
-				else enemys[i].GetComponent<Enemy>().RotateToPoint(transform.position);
+				if ((enemys[i].transform.position - transform.position).magnitude < hearRange) {
+					if ((enemys[i].transform.position - transform.position).magnitude > 4) enemys[i].GetComponent<Enemy>().RunToPoint(transform.position);
+					else enemys[i].GetComponent<Enemy>().RotateToPoint(transform.position);
+				}
 			}
 	}
 }

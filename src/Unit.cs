@@ -220,7 +220,8 @@ public class Unit : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Runs at speed 4 until within 2 units or a chase begins, then goes back to patrol.
+	/// Runs at speed 4 until within 2 units, then goes back to patrol. A chase that begins meanwhile
+	/// goes on instead.
 	/// </summary>
 	public IEnumerator RunToPoint(Vector3 pointToRun) {
 		StopCoroutine ("FollowPath");
@@ -232,6 +233,7 @@ public class Unit : MonoBehaviour {
 			}
 			yield return null;
 		}
+		if (action) yield break;
 		speed = 2;
 		StartCoroutine ("StartRoutine");
 	}

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using System.Text;
 using System.Security.Cryptography;
+using System.Globalization;
 
 
 public static class Utility {
@@ -25,13 +26,13 @@ public static class Utility {
 	
 	/// <summary>
 	/// Expects a wrapped form such as "(1, 2, 3)". The first and last characters are dropped, and
-	/// parsing uses the current culture.
+	/// parsing uses the invariant culture, as the text is written.
 	/// </summary>
 	public static Vector3 StringToVector3(string Vector3string) {
 		string[] vectorArr = Vector3string.Substring (1, Vector3string.Length - 2).Split (',');
-		float x = float.Parse (vectorArr[0]);
-		float y = float.Parse (vectorArr[1]);
-		float z = float.Parse (vectorArr[2]);
+		float x = float.Parse (vectorArr[0], CultureInfo.InvariantCulture);
+		float y = float.Parse (vectorArr[1], CultureInfo.InvariantCulture);
+		float z = float.Parse (vectorArr[2], CultureInfo.InvariantCulture);
 		Vector3 convertedVector = new Vector3 (x, y, z);
 		return convertedVector;
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -179,6 +180,13 @@ public class Jobs13To18Tests {
         Assert.Equal(shuffled, Utility.ShuffleArray(Enumerable.Range(0, 20).ToArray(), 5));
 
         Assert.Equal(new Vector3(1.5f, -2f, 30.5f), Utility.StringToVector3(new Vector3(1.5f, -2f, 30.5f).ToString()));
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try {
+            Assert.Equal(new Vector3(1.5f, -2f, 30.5f), Utility.StringToVector3("(1.5, -2.0, 30.5)"));
+        } finally {
+            CultureInfo.CurrentCulture = culture;
+        }
 
         Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Utility.Md5Sum("abc"));
         Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", Utility.Md5Sum(""));

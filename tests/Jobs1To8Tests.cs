@@ -173,6 +173,8 @@ public class Jobs1To8Tests {
         commands.Run("click DualOff");
         commands.Run("wait 0.1");
         Assert.False(menu.secondJoyStick.activeSelf);
+        commands.Run("click DualAuto");
+        Assert.True(menu.secondJoyStick.activeSelf);
     }
 
     [Fact]

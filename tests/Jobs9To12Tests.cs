@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
@@ -55,6 +56,49 @@ public class Jobs9To12Tests {
         Vector3 before = far.transform.position;
         commands.Run("wait 0.5");
         Assert.True((far.transform.position - thrown.transform.position).magnitude < (before - thrown.transform.position).magnitude - 1);
+    }
+
+    [Fact]
+    public void OnA4To3ScreenATouchOnTheIconAimsAndAnotherFingerLiftingStillThrows() {
+        Commands commands = Level1(out GameScene scene);
+        PlayerAbilities pa = scene.playerAbilities;
+        pa.AddStone();
+        Screen.width = 1024;
+        Screen.height = 768;
+        try {
+            Touch other = new Touch { position = new Vector2(100, 100), phase = TouchPhase.Stationary };
+            Touch icon = new Touch { position = new Vector2(960, 295.5f), phase = TouchPhase.Began }; // (1200, 277) of 1280 x 720
+            Input.touches = new[] { other, icon };
+            commands.Run("wait 0.05");
+            icon.phase = TouchPhase.Moved;
+            Input.touches = new[] { icon };
+            commands.Run("wait 0.05");
+            Input.touches = new Touch[0];
+            commands.Run("wait 0.05");
+        } finally {
+            Screen.width = 1280;
+            Screen.height = 720;
+            Input.touches = new Touch[0];
+        }
+        Assert.Equal(0, pa.stoneCount);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<ThrowableStone>());
+    }
+
+    [Fact]
+    public void AGuardRunningToANoiseKeepsChasingThePlayerItSees() {
+        Commands commands = Level1(out GameScene scene);
+        commands.Run("wait 3");
+        Unit guard = Play.Guards(scene)[0];
+        guard.GetComponent<Enemy>().RunToPoint(guard.transform.position + new Vector3(30, 0, 30));
+        commands.Run("wait 0.2");
+        Assert.Equal(4, guard.speed);
+        scene.controller.health = 3;
+        scene.player.transform.position = guard.transform.position + guard.transform.forward * 4;
+        for (int i = 0; i < 60; i++) {
+            commands.Run("wait 0.0167");
+            Assert.True(guard.speed >= 4, "the guard stopped");
+        }
+        Assert.Equal(6, guard.speed);
     }
 
     [Fact]
@@ -123,6 +167,7 @@ public class Jobs9To12Tests {
         Assert.Equal(new Vector3(21, 1, -3), scene.player.transform.position);
         Assert.All(Play.Guards(scene), u => Assert.True(u.targetLocations.All(p => grid.NodeFromWorldPoint(p).walkable && p.x <= 21)));
         Vector3[] spawned = Play.Guards(scene).Select(u => u.transform.position).ToArray();
+        Assert.All(spawned, p => Assert.Equal(1, p.y, 3)); // on the ground, as on the first level
         commands.Run("wait 3");
         Assert.NotEqual(spawned, Play.Guards(scene).Select(u => u.transform.position));
         Assert.Equal(1, scene.main.score);
@@ -185,6 +230,21 @@ public class Jobs9To12Tests {
         Assert.Equal(5, PlayerPrefs.GetInt("highscore"));
         Assert.Equal("5", scene.canvasMainMenu.highscoreText.text);
         Assert.Equal("restart", scene.canvasMainMenu.playImage.sprite.name); // at once, with no ad
+
+        // An ad that never gets ready holds the menu back for 3 s only.
+        commands.Run("click Play");
+        scene.main.adsRemoved = false;
+        Advertisement.ready = false;
+        try {
+            scene.controller.Damage(Vector3.zero, Vector3.forward);
+            said = Play.Output(() => commands.Run("wait 1"));
+            Assert.True(scene.gameCanvas.activeSelf);
+            said += Play.Output(() => commands.Run("wait 3"));
+        } finally {
+            Advertisement.ready = true;
+        }
+        Assert.DoesNotContain("Ad shown", said);
+        Assert.False(scene.gameCanvas.activeSelf);
     }
 
     [Fact]

@@ -45,6 +45,11 @@ public class PathAndSightTests {
         Assert.Equal(12, path.Last().x);
         Assert.All(path, p => Assert.True(grid.NodeFromWorldPoint(p).walkable));
 
+        // A target on a wall ends at the first open tile beside it.
+        Level(2);
+        (path, success) = FindPath(Vector3.zero, new Vector3(6, 0, 6));
+        Assert.Equal(new Vector3(3, 0, 3), path.Last());
+
         Level(0, 1, 2, 3, 4);
         (path, success) = FindPath(Vector3.zero, new Vector3(12, 0, 0));
         Assert.False(success);
