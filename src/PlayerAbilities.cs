@@ -140,12 +140,12 @@ public class PlayerAbilities : MonoBehaviour {
 			stoneImage.gameObject.SetActive(true);
 			// Converts the mouse position to the 1280x720 layout used by anchoredPosition, so the
 			// 50-unit pick radius matches the icon.
-			Vector2 inputPos = new Vector2(Input.mousePosition.x / Screen.width * 1280f, Input.mousePosition.y / Screen.height * 720f);
+			Vector2 inputPos = ToLayout(Input.mousePosition);
 			if ((inputPos - stoneImage.anchoredPosition).magnitude < 50 && Input.GetMouseButtonDown(0)) {
 				StartCoroutine(Aim (-1, false));
 			}
 			for (int i = 0; i < Input.touchCount; i++) {
-				if ((new Vector2(Input.touches[i].position.x / Screen.width * 1280f, Input.touches[i].position.y / Screen.height * 720f) - stoneImage.anchoredPosition).magnitude < 50	 && !aiming && Input.touches[i].phase == TouchPhase.Began && !aiming) {
+				if ((ToLayout(Input.touches[i].position) - stoneImage.anchoredPosition).magnitude < 50	 && !aiming && Input.touches[i].phase == TouchPhase.Began && !aiming) {
 				// Set before the coroutine starts, so a second touch in the same frame cannot
 				// start another Aim.
 				aiming = true;
@@ -184,6 +184,11 @@ public class PlayerAbilities : MonoBehaviour {
 		adjHearRange = specials[3].enabled ? beginHearRange / 4 : beginHearRange;
 	}
 
+	// A screen point in the 1280x720 layout of anchoredPosition, whatever the screen's shape.
+	static Vector2 ToLayout(Vector2 screenPoint) {
+		return new Vector2(screenPoint.x / Screen.width * 1280f, screenPoint.y / Screen.height * 720f);
+	}
+
 	/// <summary>
 	/// Runs while the mouse or any touch is held. When the loop ends, it always spawns a stone and
 	/// uses up one.
@@ -197,7 +202,7 @@ public class PlayerAbilities : MonoBehaviour {
 			if (cancelAiming) break;
 			if (!withTouch) {
 				Ray camRay = Camera.main.ScreenPointToRay(Input.mousePosition);
-				stoneImage.anchoredPosition = new Vector2(Input.mousePosition.x / Screen.width * 1280f, Input.mousePosition.y / Screen.height * 720f);
+				stoneImage.anchoredPosition = ToLayout(Input.mousePosition);
 				RaycastHit camHit;
 				if (Physics.Raycast(camRay, out camHit)) {
 				throwDir = (camHit.point - transform.position).normalized;
