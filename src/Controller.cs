@@ -101,7 +101,7 @@ public class Controller : MonoBehaviour {
     //Called when the player dies.
     void Die(Vector3 hitPoint, Vector3 hitDirection) {
         if(!playerAbilities.invincable) {
-            var effect = Instantiate(deathEffect.gameObject, hitPoint, Quaternion.FromToRotation(Vector3.forward, hitDirection)) as GameObject;
+            var effect = Instantiate(deathEffect.gameObject, hitPoint, Quaternion.FromToRotation(Vector3.forward, hitDirection));
             Destroy(effect, deathEffect.startLifetime);
             main.Invoke("Died", deathEffect.startLifetime / 2);
             soundVisualizer.Reset();

@@ -101,7 +101,7 @@ public class MapGenerator2 : MonoBehaviour {
                         || tileCoord == new Coord(startPos.x, startPos.y - 1)
                         || tileCoord == new Coord(endPos.x, endPos.y + 1);
                     if (!isOpening) {
-                        Transform newObstacle = Instantiate(obstaclePrefab, CoordToPos(tileCoord) + Vector3.up * tileSize / 2, Quaternion.identity) as Transform;
+                        Transform newObstacle = Instantiate(obstaclePrefab, CoordToPos(tileCoord) + Vector3.up * tileSize / 2, Quaternion.identity);
                         newObstacle.localScale = new Vector3(tileSize * tilePercentSize, tileSize, tileSize * tilePercentSize);
                         newObstacle.parent = mapHolder;
                         newObstacle.GetComponent<Renderer>().material.color = currentColors.obstacleColor;
@@ -111,11 +111,11 @@ public class MapGenerator2 : MonoBehaviour {
             }
         }
 
-        Transform newDoor = Instantiate(doorPrefab, CoordToPos(startPos) - Vector3.forward * tileSize / 2.3f + Vector3.up * tileSize / 2.3f, Quaternion.identity) as Transform;
+        Transform newDoor = Instantiate(doorPrefab, CoordToPos(startPos) - Vector3.forward * tileSize / 2.3f + Vector3.up * tileSize / 2.3f, Quaternion.identity);
         newDoor.localScale = new Vector3(tileSize * tilePercentSize, tileSize, 0.5f);
         newDoor.parent = mapHolder;
 
-        Transform newDoor1 = Instantiate(doorPrefab, CoordToPos(endPos) + Vector3.forward * tileSize / 2.3f + Vector3.up * tileSize / 2.3f, Quaternion.Euler(0, 180, 0)) as Transform;
+        Transform newDoor1 = Instantiate(doorPrefab, CoordToPos(endPos) + Vector3.forward * tileSize / 2.3f + Vector3.up * tileSize / 2.3f, Quaternion.Euler(0, 180, 0));
         newDoor1.localScale = new Vector3(tileSize * tilePercentSize, tileSize, 0.5f);
         newDoor1.parent = mapHolder;
 
@@ -142,7 +142,7 @@ public class MapGenerator2 : MonoBehaviour {
             if (obstacles.Length > 0) {
                 pos += (obstacles[0].transform.position - pos).normalized * 1.35f;
             }
-            Transform newStone = Instantiate(stone, new Vector3(pos.x, 0, pos.z), Quaternion.Euler(-90, 0, 0)) as Transform;
+            Transform newStone = Instantiate(stone, new Vector3(pos.x, 0, pos.z), Quaternion.Euler(-90, 0, 0));
             newStone.parent = mapHolder;
         }
     }
@@ -171,7 +171,7 @@ public class MapGenerator2 : MonoBehaviour {
                 if (x == (2) || x == -(2) || y == (2) || y == -(2)) {
                     Coord addedCoord = new Coord(x + secretRoomCentre.x, y + secretRoomCentre.y);
                     if (addedCoord != specialRoomDoor) {
-                        Transform newObstacle1 = Instantiate(obstaclePrefab, CoordToPos(addedCoord) + Vector3.up * tileSize / 2, Quaternion.identity) as Transform;
+                        Transform newObstacle1 = Instantiate(obstaclePrefab, CoordToPos(addedCoord) + Vector3.up * tileSize / 2, Quaternion.identity);
                         newObstacle1.localScale = new Vector3(tileSize * tilePercentSize, tileSize, tileSize * tilePercentSize);
                         newObstacle1.parent = mapHolder;
                         newObstacle1.GetComponent<Renderer>().material.color = obstacleColor;
@@ -180,7 +180,7 @@ public class MapGenerator2 : MonoBehaviour {
             }
         }
 
-        Transform newSpecialItem = Instantiate(specialItem, CoordToPos(secretRoomCentre) + Vector3.up, Quaternion.identity) as Transform;
+        Transform newSpecialItem = Instantiate(specialItem, CoordToPos(secretRoomCentre) + Vector3.up, Quaternion.identity);
         newSpecialItem.parent = mapHolder;
     }
 

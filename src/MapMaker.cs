@@ -210,9 +210,9 @@ public class MapMaker : MonoBehaviour {
 					}
 				}
 
-				Transform spawn1 = Instantiate (spawnAreaPrefab, CoordToPos (startCoord) - Vector3.forward * tileSize, Quaternion.identity) as Transform;
+				Transform spawn1 = Instantiate (spawnAreaPrefab, CoordToPos (startCoord) - Vector3.forward * tileSize, Quaternion.identity);
 				spawn1.parent = holder;
-				Transform spawn2 = Instantiate (spawnAreaPrefab, CoordToPos (endCoord) + Vector3.forward * tileSize, Quaternion.Euler(0,180,0)) as Transform;
+				Transform spawn2 = Instantiate (spawnAreaPrefab, CoordToPos (endCoord) + Vector3.forward * tileSize, Quaternion.Euler(0,180,0));
 				spawn2.parent = holder;
 				player.GetComponent<CapsuleCollider> ().isTrigger = false;
 				player.GetComponent<Rigidbody> ().isKinematic = false;
@@ -254,7 +254,7 @@ public class MapMaker : MonoBehaviour {
 			Recover ();
 			spawner.Recover ();
 		}
-		MapGenerator2 newMap = Instantiate (map, Vector3.zero, Quaternion.identity) as MapGenerator2;
+		MapGenerator2 newMap = Instantiate (map, Vector3.zero, Quaternion.identity);
 
 		currentMap = newMap;
 		newMap.transform.parent = holder;
@@ -298,9 +298,9 @@ public class MapMaker : MonoBehaviour {
 			if (!recover) {
 				player.position = CoordToPos (startCoord) - Vector3.forward * tileSize ;
 			}
-			Transform spawn1 = Instantiate (spawnAreaPrefab, CoordToPos (startCoord) - Vector3.forward * tileSize, Quaternion.identity) as Transform;
+			Transform spawn1 = Instantiate (spawnAreaPrefab, CoordToPos (startCoord) - Vector3.forward * tileSize, Quaternion.identity);
 			spawn1.parent = holder;
-			Transform spawn2 = Instantiate (spawnAreaPrefab, CoordToPos (endCoord) + Vector3.forward * tileSize, Quaternion.Euler(0,180,0)) as Transform;
+			Transform spawn2 = Instantiate (spawnAreaPrefab, CoordToPos (endCoord) + Vector3.forward * tileSize, Quaternion.Euler(0,180,0));
 			spawn2.parent = holder;
 			began = true;
 		}

@@ -61,7 +61,7 @@ public class PlayerAbilities : MonoBehaviour {
 
 	void Start() {
 		beginHearRange = adjHearRange;
-		((GameObject)joystickLeft.gameObject).SetActive(true);
+		joystickLeft.gameObject.SetActive(true);
 		main = GameObject.FindWithTag("Main").GetComponent<Main>();
 	}
 
@@ -171,10 +171,10 @@ public class PlayerAbilities : MonoBehaviour {
 		// Values 1 and 2 show the right joystick and 0 hides it. Any other value leaves it as it
 		// is.
 		if (dualState == 1 || dualState == 2) {
-			((GameObject)joystickRight.gameObject).SetActive(true);
+			joystickRight.gameObject.SetActive(true);
 		}
 		if (dualState == 0) {
-			((GameObject)joystickRight.gameObject).SetActive(false);
+			joystickRight.gameObject.SetActive(false);
 		}
 		SetIcons();
 		// With special 2 on, health goes back to 3 whenever it reaches 1.

@@ -31,7 +31,7 @@ public class SoundVisualizer : MonoBehaviour {
 
 		circles = new Transform[4];
 		for (int i = 0; i < 4; i++) {
-			circles[i] = Instantiate(circlePrefab, transform.position, Quaternion.Euler(90, 0, 0)) as Transform;
+			circles[i] = Instantiate(circlePrefab, transform.position, Quaternion.Euler(90, 0, 0));
 			circles[i].localScale = Vector3.zero;
 			circles[i].parent = transform;
 		}

@@ -20,7 +20,7 @@ public class Spawner : MonoBehaviour {
 		// Enemies are created once here. They are placed later, by SpawnEnemys.
 		enemys = new Enemy[enemyAmount];
 		for (int i = 0; i < enemyAmount; i++) {
-		enemys[i] = Instantiate(enemy, new Vector3(0, 1, 0), Quaternion.identity) as Enemy;
+		enemys[i] = Instantiate(enemy, new Vector3(0, 1, 0), Quaternion.identity);
 		enemys[i].transform.parent = transform;
 		enemys[i].spawner = this;
 		}

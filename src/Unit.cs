@@ -40,7 +40,7 @@ public class Unit : MonoBehaviour {
 		main = GameObject.FindWithTag ("Main").GetComponent<Main>();
 		path = new Vector3[1];
 		// Replaces the assigned arrow with a copy, so this guard moves its own arrow.
-		arrow = (Transform)Instantiate (arrow);
+		arrow = Instantiate (arrow);
 	}
 
 	public void RunToPlayer() {
