@@ -202,7 +202,7 @@ public class Main : MonoBehaviour {
             highscore = score;
             PlayerPrefs.SetInt("highscore", highscore);
             if (Social.localUser.authenticated) {
-                Social.ReportScore(highscore, "LEADERBOARD_HIGHSCORE_ID", (bool success) => { });
+                Social.ReportScore(highscore, CONSTANTSCLASS.leaderboard_highscore, (bool success) => { });
             }
         }
 
