@@ -85,7 +85,7 @@ public class Controller : MonoBehaviour {
     IEnumerator GetSpeed() {
         Vector3 prevPos = transform.position;
         while(true) {
-            float speed = Mathf.Sqrt(((prevPos - transform.position).sqrMagnitude)) / 0.2f;
+            float speed = Mathf.Sqrt((prevPos - transform.position).sqrMagnitude) / 0.2f;
             prevPos = transform.position;
             velocityFloat = speed;
 

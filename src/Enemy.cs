@@ -47,7 +47,7 @@ public class Enemy : MonoBehaviour {
     IEnumerator GetSpeed() {
         Vector3 prevPos = transform.position;
         while (true) {
-            float speed = Mathf.Sqrt(((prevPos - transform.position).sqrMagnitude)) / 0.2f;
+            float speed = Mathf.Sqrt((prevPos - transform.position).sqrMagnitude) / 0.2f;
             prevPos = transform.position;
             anim.SetFloat("Speed", speed);
             yield return new WaitForSeconds(0.2f);

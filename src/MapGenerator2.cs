@@ -1,5 +1,5 @@
 using System.Collections;
-using System. Collections.Generic;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class MapGenerator2 : MonoBehaviour {
@@ -166,9 +166,9 @@ public class MapGenerator2 : MonoBehaviour {
             secretRoomCentre = new Coord(specialRoomDoor.x, (int)mapSize.y + 2);
         }
 
-        for (int x = -(2); x <= 2; x++) {
-            for (int y = -(2); y <= 2; y++) {
-                if (x == (2) || x == -(2) || y == (2) || y == -(2)) {
+        for (int x = -2; x <= 2; x++) {
+            for (int y = -2; y <= 2; y++) {
+                if (x == 2 || x == -2 || y == 2 || y == -2) {
                     Coord addedCoord = new Coord(x + secretRoomCentre.x, y + secretRoomCentre.y);
                     if (addedCoord != specialRoomDoor) {
                         Transform newObstacle1 = Instantiate(obstaclePrefab, CoordToPos(addedCoord) + Vector3.up * tileSize / 2, Quaternion.identity);

@@ -101,8 +101,7 @@ public class Spawner : MonoBehaviour {
 			Vector3 newPos = map.GetRandomOpenTile(Vector3.zero, locationRange, enemyRange);
 			enemys[index].transform.position = newPos + Vector3.up;
 			Debug.Log("newPos");
-			Vector3 lastPos = new Vector3();
-			lastPos = newPos;
+			Vector3 lastPos = newPos;
 			// The upper bound is exclusive for ints, so each route has 3 or 4 points.
 			int randPointNum = Random.Range(3, 5);
 			enemys[index].GetComponent<Unit>().targetLocations = new Vector3[randPointNum];

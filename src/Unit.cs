@@ -142,7 +142,7 @@ public class Unit : MonoBehaviour {
 		Quaternion facingRotation;
 		// Compares squared distances to avoid a square root. With viewRadius 10 the threshold is
 		// 8² = 64.
-		if (heardSth || (action && ((player.transform.position - transform.position).sqrMagnitude < Mathf.Pow((GetComponent<FieldOfView>().viewRadius - 2), 2)))) {
+		if (heardSth || (action && ((player.transform.position - transform.position).sqrMagnitude < Mathf.Pow(GetComponent<FieldOfView>().viewRadius - 2, 2)))) {
 			facingRotation = Quaternion.LookRotation((targetObjectRotation - transform.position).normalized);
 		}
 		else {
