@@ -120,13 +120,13 @@ public class PlayerAbilities : MonoBehaviour {
 				if (!specials[i].enabled) combChance += specials[i].chance * 100;
 				if (combChance > 1) randValue++;
 			}
-		int dubNum = 0;
+		int enabledCount = 0;
 		for (int j = 0; j < specials.Length; j++)  {
-		if (specials[j].enabled) dubNum++;
+		if (specials[j].enabled) enabledCount++;
 		}
 		// The loop ends once at most one special is still disabled, so it also stops when nothing
 		// is left to pick.
-		if (dubNum >= specials.Length - 1) break;
+		if (enabledCount >= specials.Length - 1) break;
 			i++;
 			// The index wraps around, so a roll that misses every band goes around the specials
 			// again.
