@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 
-// The player's commands of shared/jobs.md, run on a built scene.
+// The player's commands, run on a built scene.
 public class Commands {
     const float Dt = 1f / 60;
     readonly GameScene scene;

@@ -5,8 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 1 to 8: start, level generation, play, walking, aiming modes and settings, patrol, sight, hearing.
-public class Jobs1To8Tests {
+// Start, level generation, play, walking, aiming modes and settings, patrol, sight, hearing.
+public class MenuLevelAndGuardTests {
     const int Obstacle = 1 << GameScene.ObstacleLayer;
 
     static Commands Restart(out GameScene scene, int seed = 1) {

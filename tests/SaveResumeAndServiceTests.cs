@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Jobs13To18Tests {
+public class SaveResumeAndServiceTests {
     static string[] Enemies(GameScene s) =>
         s.spawner.transform.Cast<Transform>().Select(e => e.position + " " + string.Join(" ", e.GetComponent<Unit>().targetLocations)).ToArray();
 

@@ -4,9 +4,9 @@ using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 9 to 12: stones, specials, the next level, death. Seed 1's first level is 8 x 8 tiles of 3
+// Stones, specials, the next level, death. Seed 1's first level is 8 x 8 tiles of 3
 // from (0, 0) with the exit past (21, 21), a stone at (0, 0) and the secret room's item at (12, -9).
-public class Jobs9To12Tests {
+public class StoneSpecialLevelAndDeathTests {
     static Commands Level1(out GameScene scene) {
         Commands commands = Play.Start(out scene, seed: 1);
         commands.Run("click Play");
